@@ -1,0 +1,4 @@
+/// <summary>
+/// None is zero, the default value.
+/// </summary>
+public enum AnimationAction { None, Begin, End }
