@@ -37,7 +37,7 @@ public class AnimationController : MonoBehaviour
             // With length 10 and no overwrite, i rises by 2 per fixed step, so scale goes 2, 1.8,
             // 1.6 and so on.
             transform.localScale = (2f - i / length) * Vector3.one;
-            i = 1 + (overwrite ? animationProgress[animationTrigger] : i);
+            i = 1 + (overwrite ? animationProgress[animationTrigger]++ : i);
             yield return waitForFixedUpdate;
         }
         // Removing the entry lets the next OverwriteAnimation start a fresh coroutine.

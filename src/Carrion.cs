@@ -27,4 +27,11 @@ public class Carrion : MonoBehaviour, IFood
     /// Carrion reports 3 more than the creature's own size.
     /// </summary>
     public float GetSize() => creature.GetSize() + 3;
+
+    /// <summary>
+    /// Tells the meat eaters hunting this carrion to drop it, and to flee when it has become dangerous.
+    /// </summary>
+    public void SendInformationToAggressors() => CreatureController.SendInformationToAggressors(this);
+
+    public void WipeAggressorsInformation() => CreatureController.WipeAggressorsInformation(this);
 }

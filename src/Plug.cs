@@ -12,6 +12,7 @@ public class Plug : MonoBehaviour
     private void Awake()
     {
         Library.plug = this;
+        DontDestroyOnLoad(gameObject);
         string appId =
          "YOUR_ADMOB_APP_ID"; // ID reclam důležité
         adUnitId =

@@ -1,4 +1,4 @@
-using Script.Library.Ability.Shooting;
+using static Script.Library.Ability.Shooting;
 using UnityEngine;
 
 public class Round : MonoBehaviour

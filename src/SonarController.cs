@@ -1,5 +1,5 @@
 using Script.Library.Ability;
-using Script.Library.Ability.Shooting;
+using static Script.Library.Ability.Shooting;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;

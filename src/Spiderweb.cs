@@ -1,4 +1,4 @@
-using Script.Library.Ability.Cobweb;
+using static Script.Library.Ability.Cobweb;
 using System.Collections;
 using UnityEngine;
 

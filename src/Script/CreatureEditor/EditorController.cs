@@ -98,7 +98,7 @@ namespace Script.CreatureEditor
 
             scale = body.localScale.x; //Pobranie skali
 
-            Library.music.Play(SceneName.CreatureEditor); //Odtworzenie muzyki
+            global::Library.music.Play(SceneName.CreatureEditor); //Odtworzenie muzyki
             Progress.ApplyBodyShape(childs); //Przeniesienie informacji o wyglądzie ciała z danych gry tak ustawi go na odpowiednie parametry
             Progress.ApplyFoodType(head.GetChild(9)).localScale = Vector3.one;
             ApplyImprovements(); //Wyświetla ulepszenia o ile takie będą, które zostały przeniesione z danych gry
