@@ -5,6 +5,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Linq;
 
 namespace UnityEngine
 {
@@ -31,6 +32,10 @@ namespace UnityEngine
 
         public static void Destroy(Object obj) => PlayerLoop.Destroy(obj, 0);
         public static void Destroy(Object obj, float t) => PlayerLoop.Destroy(obj, t);
+
+        /// <summary>The live components of type T on active objects.</summary>
+        public static T[] FindObjectsOfType<T>() where T : Object =>
+            PlayerLoop.gameObjects.Where(g => g.activeInHierarchy).SelectMany(g => g.components).OfType<T>().Where(c => !c.destroyed).ToArray();
 
         /// <summary>Keeps the object's root through scene loads.</summary>
         public static void DontDestroyOnLoad(Object target)
