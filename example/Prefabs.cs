@@ -12,7 +12,7 @@ using UnityEngine.UI;
 public static class Prefabs
 {
     /// <summary>Layers of the project besides those that Layer names.</summary>
-    public const int sensorLayer = 12, creatureLayer = 13, hiddenLayer = 16, areaLayer = 17, attackLayer = 18;
+    public const int meatSensorLayer = 12, creatureLayer = 13, areaLayer = 17, attackLayer = 18, plantSensorLayer = 19;
 
     private static GameObject root;
     public static Material body, part;
@@ -112,13 +112,16 @@ public static class Prefabs
     /// Mouth's trigger; an enemy's Sensor; "Model" with the skeleton root, whose last nine children
     /// are the bones and whose child 9 is the head.
     /// </summary>
-    public static T Creature<T>(string name, Transform parent, bool meatEater, bool sensor) where T : Creature
+    public static T Creature<T>(string name, Transform parent, bool meatEater, bool sensor, float area = 0) where T : Creature
     {
         var top = Obj(name, parent, new Vector3(0, 0, Engine.beginningHeight));
         var creature = top.AddComponent<T>();
-        var physics = Obj("Physics", top.transform, layer: creatureLayer);
+        var physics = Obj("Physics", top.transform, layer: area > 0 ? areaLayer : creatureLayer);
         creature.transform = physics.transform;
         creature.rigidbody = physics.AddComponent<Rigidbody2D>();
+        // The player's enemy area is its body's first collider, which Creature.Start leaves out of
+        // those that Jumping, Wing and Digging switch off; on the same body it never meets the player.
+        if (area > 0) Circle(physics, area, true);
         creature.capsuleCollider = physics.AddComponent<CapsuleCollider2D>();
         creature.capsuleCollider.size = new Vector2(1.6f, 3);
         creature.body = Obj("Body", physics.transform, layer: Layer.GameObject.meat);
@@ -127,7 +130,7 @@ public static class Prefabs
         creature.carrion.food = new Food();
         var mouth = Obj("Mouth", creature.body.transform, new Vector3(0, -1.2f), meatEater ? Layer.GameObject.meatMouth : Layer.GameObject.plantMouth);
         Circle<Mouth>(mouth, 0.6f, true).creature = creature;
-        if (sensor) Circle<Sensor>(Obj("Sensor", physics.transform, layer: sensorLayer), 6, true).enemy = creature as Enemy;
+        if (sensor) Circle<Sensor>(Obj("Sensor", physics.transform, layer: meatEater ? meatSensorLayer : plantSensorLayer), 6, true).enemy = creature as Enemy;
         creature.model = Obj("Model", top.transform).transform;
         var skeleton = Obj("Skeleton", creature.model).transform;
         Obj("Spine", skeleton);
@@ -238,7 +241,7 @@ public static class Prefabs
         var sonar = sonarController.AddComponent<SonarController>();
         sonar.canvasGroup = sonarController.AddComponent<CanvasGroup>();
         sonar.iconPrefab = Ui("SonarIcon", root.transform, width: 40, height: 40);
-        sonar.iconPrefab.AddComponent<Image>();
+        sonar.iconPrefab.AddComponent<Image>().sprite = Icon("Danger");
         sonar.transform = sonarController.transform;
         (sonar.dangerous, sonar.notDangerous) = (Icon("Danger"), Icon("Food"));
 

@@ -40,11 +40,12 @@ public static class Scenes
         for (int a = 0; a < 32; a++)
             for (int b = 0; b < 32; b++)
                 Physics2D.IgnoreLayerCollision(a, b);
-        // Mouths meet their food, a Sensor all food, the enemy area creatures and meat, attacks creatures.
+        // Mouths and sensors meet the food of their kind (a plant eater's sensor also sees carrion
+        // that may hunt it), the enemy area creatures and meat, attacks creatures.
         foreach (var (a, b) in new[]
         {
             (Layer.GameObject.plant, Layer.GameObject.plantMouth), (Layer.GameObject.meat, Layer.GameObject.meatMouth),
-            (Layer.GameObject.plant, sensorLayer), (Layer.GameObject.meat, sensorLayer),
+            (Layer.GameObject.meat, meatSensorLayer), (Layer.GameObject.plant, plantSensorLayer), (Layer.GameObject.meat, plantSensorLayer),
             (Layer.GameObject.meat, areaLayer), (Layer.GameObject.duck, areaLayer), (Layer.GameObject.meat, attackLayer)
         })
             Physics2D.IgnoreLayerCollision(a, b, false);
@@ -231,14 +232,12 @@ public static class Scenes
             bottom = bounds.AddComponent<CapsuleCollider2D>(), top = bounds.AddComponent<CapsuleCollider2D>(),
             right = bounds.AddComponent<CapsuleCollider2D>(), left = bounds.AddComponent<CapsuleCollider2D>()
         };
-        player = Creature<Player>("Player", null, true, false);
+        player = Creature<Player>("Player", null, true, false, 24);
         player.audioSource = player.gameObject.AddComponent<AudioSource>();
         player.cameraController = camera.gameObject.AddComponent<CameraController>();
         player.cameraController.transform = camera.transform;
-        // The enemy area rides on the player's body, so it never meets the player's own colliders.
-        var area = Obj("EnemyArea", player.transform, layer: areaLayer);
-        player.creatureController = Circle<CreatureController>(area, 24, true);
-        player.creatureController.transform = area.transform;
+        player.creatureController = player.transform.gameObject.AddComponent<CreatureController>();
+        player.creatureController.transform = Obj("EnemyAreaCentre", player.transform).transform;
         initializer = Obj("Initializer", null).AddComponent<Initializer>();
         (initializer.controller, initializer.mapCreator, initializer.player, initializer.ui) = (controller, mapCreator, player, ui);
         (initializer.meatEnemies, initializer.plantEnemies, initializer.canvas) = (meatEnemies, plantEnemies, canvas);

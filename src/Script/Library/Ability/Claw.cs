@@ -19,7 +19,7 @@ namespace Script.Library.Ability
         {
             // Damage per check scales by @break / 30: level 0 gives 40 / 30 * 3 = 4.
             damage = (40 + GetAmount(0, 1, 4) * 8) / 30f * @break;
-            SetMovementCost(10 - GetAmount(2) * 4);
+            SetMovementCost(10 - GetAmount(3) * 4);
             lockRotation = level >= 3;
             priority = 0;
 
