@@ -101,7 +101,6 @@ namespace UnityEngine
         }
 
         public T GetComponentInChildren<T>() => transform.GetComponentInChildren<T>();
-        public T[] GetComponentsInChildren<T>() => transform.GetComponentsInChildren<T>();
     }
 
     public class Component : Object

@@ -104,8 +104,6 @@ namespace UnityEngine
     public struct RaycastHit2D
     {
         public Collider2D collider;
-        public Vector2 point;
-        public float distance;
         public Transform transform => collider ? collider.transform : null;
         public static implicit operator bool(RaycastHit2D hit) => hit.collider;
     }
@@ -126,8 +124,6 @@ namespace UnityEngine
 
         public static void IgnoreLayerCollision(int layer1, int layer2, bool ignore = true) =>
             ignored[layer1, layer2] = ignored[layer2, layer1] = ignore;
-
-        public static bool GetIgnoreLayerCollision(int layer1, int layer2) => ignored[layer1, layer2];
 
         internal static void Reset()
         {
@@ -207,7 +203,7 @@ namespace UnityEngine
                 if (t <= distance && t < best)
                 {
                     best = t;
-                    hit = new RaycastHit2D { collider = c, point = origin + direction * t, distance = t };
+                    hit = new RaycastHit2D { collider = c };
                 }
             }
             return hit;

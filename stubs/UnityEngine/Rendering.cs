@@ -276,8 +276,7 @@ namespace UnityEngine
 
     public class ParticleSystem : Component
     {
-        [System.NonSerialized] public bool isStopped;
-        public void Stop() => isStopped = true;
+        public void Stop() { }
     }
 
     public class CanvasGroup : Behaviour
