@@ -223,6 +223,15 @@ namespace UnityEngine
             return Vector3.Scale(Inverse(localScl), Quaternion.Inverse(localRot) * (p - localPos));
         }
 
+        /// <summary>The world bounding box of a box given in this transform's space.</summary>
+        internal Bounds TransformBounds(Vector3 center, Vector3 size)
+        {
+            var b = new Bounds(TransformPoint(center), Vector3.zero);
+            for (int i = 0; i < 8; i++)
+                b.Encapsulate(TransformPoint(center + Vector3.Scale(size, new Vector3(i % 2 - 0.5f, i / 2 % 2 - 0.5f, i / 4 - 0.5f))));
+            return b;
+        }
+
         private static Vector3 Inverse(Vector3 s) =>
             new Vector3(s.x == 0 ? 0 : 1 / s.x, s.y == 0 ? 0 : 1 / s.y, s.z == 0 ? 0 : 1 / s.z);
 

@@ -95,9 +95,7 @@ namespace UnityEngine
         internal override Physics2D.Shape Shape()
         {
             var s = transform.lossyScale;
-            float r = radius * Mathf.Max(Mathf.Abs(s.x), Mathf.Abs(s.y));
-            Vector2 c = transform.TransformPoint(offset);
-            return new Physics2D.Shape { circle = true, center = c, radius = r, min = c - Vector2.one * r, max = c + Vector2.one * r };
+            return Physics2D.Circle(transform.TransformPoint(offset), radius * Mathf.Max(Mathf.Abs(s.x), Mathf.Abs(s.y)));
         }
     }
 
@@ -170,7 +168,7 @@ namespace UnityEngine
         private static IEnumerable<Collider2D> Query(int layerMask) =>
             PlayerLoop.colliders2D.Where(c => c.live && (layerMask & 1 << c.gameObject.layer) != 0 && (queriesHitTriggers || !c.isTrigger));
 
-        private static Shape Circle(Vector2 center, float radius) =>
+        internal static Shape Circle(Vector2 center, float radius) =>
             new Shape { circle = true, center = center, radius = radius, min = center - Vector2.one * radius, max = center + Vector2.one * radius };
 
         public static Collider2D OverlapPoint(Vector2 point, int layerMask = DefaultRaycastLayers) =>
@@ -291,13 +289,7 @@ namespace UnityEngine
         public Vector3 center;
         public Vector3 size = Vector3.one;
 
-        internal Bounds WorldBounds()
-        {
-            var b = new Bounds(transform.TransformPoint(center), Vector3.zero);
-            for (int i = 0; i < 8; i++)
-                b.Encapsulate(transform.TransformPoint(center + Vector3.Scale(size, new Vector3(i % 2 - 0.5f, i / 2 % 2 - 0.5f, i / 4 - 0.5f))));
-            return b;
-        }
+        internal Bounds WorldBounds() => transform.TransformBounds(center, size);
     }
 
     public struct RaycastHit

@@ -168,17 +168,7 @@ namespace UnityEngine
             }
         }
 
-        public Bounds bounds
-        {
-            get
-            {
-                var b = new Bounds(transform.TransformPoint(localBounds.center), Vector3.zero);
-                for (int i = 0; i < 8; i++)
-                    b.Encapsulate(transform.TransformPoint(localBounds.center +
-                        Vector3.Scale(localBounds.size, new Vector3(i % 2 - 0.5f, i / 2 % 2 - 0.5f, i / 4 - 0.5f))));
-                return b;
-            }
-        }
+        public Bounds bounds => transform.TransformBounds(localBounds.center, localBounds.size);
     }
 
     public class SpriteRenderer : Renderer
