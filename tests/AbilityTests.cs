@@ -334,6 +334,12 @@ public class AbilityTests : Session
         User.Wait(0.5f);
         Assert.False(p.abilities[0].IsInUse());
         Assert.False(sonar.gameObject.activeSelf);
+        // a second use ends as well
+        p.ActiveAbility(0);
+        Assert.True(p.abilities[0].IsInUse());
+        User.Wait(8.4f);
+        Assert.False(p.abilities[0].IsInUse());
+        Assert.False(sonar.gameObject.activeSelf);
     }
 
     [Fact]
