@@ -41,14 +41,13 @@ public static class Scenes
             for (int b = 0; b < 32; b++)
                 Physics2D.IgnoreLayerCollision(a, b);
         // Mouths and sensors meet the food of their kind (a plant eater's sensor also sees carrion
-        // that may hunt it), the enemy area creatures and meat, attacks creatures.
-        foreach (var (a, b) in new[]
-        {
-            (Layer.GameObject.plant, Layer.GameObject.plantMouth), (Layer.GameObject.meat, Layer.GameObject.meatMouth),
-            (Layer.GameObject.meat, meatSensorLayer), (Layer.GameObject.plant, plantSensorLayer), (Layer.GameObject.meat, plantSensorLayer),
-            (Layer.GameObject.meat, areaLayer), (Layer.GameObject.duck, areaLayer), (Layer.GameObject.meat, attackLayer)
-        })
-            Physics2D.IgnoreLayerCollision(a, b, false);
+        // that may hunt it), the enemy area creatures and meat, attacks creatures. A swimmer's or
+        // jumper's carrion lies on the duck layer, which meets all that meat meets.
+        Physics2D.IgnoreLayerCollision(Layer.GameObject.plant, Layer.GameObject.plantMouth, false);
+        Physics2D.IgnoreLayerCollision(Layer.GameObject.plant, plantSensorLayer, false);
+        foreach (var food in new[] { Layer.GameObject.meat, Layer.GameObject.duck })
+            foreach (var layer in new[] { Layer.GameObject.meatMouth, meatSensorLayer, plantSensorLayer, areaLayer, attackLayer })
+                Physics2D.IgnoreLayerCollision(food, layer, false);
         PlayerLoop.sceneBuilder = Build;
         Prefabs.Build();
     }

@@ -436,7 +436,7 @@ public class GameTests : Session
     }
 
     [Fact]
-    public void Creature_TryDrownOnlyNonSwimmersInWater()
+    public void Creature_TryDrownOnlyNonSwimmersInWater_ASwimmerIsStillBitten()
     {
         var player = Play(abilities: Running);
         player.ActiveAbility(0);
@@ -452,6 +452,11 @@ public class GameTests : Session
         player.SetPosition(new Vector3(24, 24));
         player.TryDrown();
         Assert.Equal(100, player.health);
+        // a swimmer's body is on the duck layer, and a bigger meat eater still bites it
+        Assert.Equal(Layer.GameObject.duck, player.body.layer);
+        MouthTo(Spawn(Prefabs.meatEnemies[3], new Vector3(16, 6)), player.GetPosition());
+        PlayerLoop.Step();
+        Assert.True(player.health < 100);
         NoErrors();
     }
 
