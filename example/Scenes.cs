@@ -97,6 +97,14 @@ public static class Scenes
         egg = Obj("Jajo", null, new Vector3(0, -5));
         egg.AddComponent<BoxCollider>().size = new Vector3(2.5f, 3, 2);
         Draw<Renderer>(egg, part, new Vector3(2.5f, 3, 2));
+        // Static walls just outside the view, on layer 0, which Enemy turns away from.
+        var walls = Obj("Walls", null);
+        foreach (var (offset, size) in new[] { (new Vector2(0, 9), new Vector2(32, 2)), (new Vector2(0, -9), new Vector2(32, 2)),
+            (new Vector2(15.2f, 0), new Vector2(2, 16)), (new Vector2(-15.2f, 0), new Vector2(2, 16)) })
+        {
+            var wall = walls.AddComponent<BoxCollider2D>();
+            (wall.offset, wall.size) = (offset, size);
+        }
         menu = Obj("MainMenu", null).AddComponent<MainMenu>();
         menu.activity = new List<GameObject>();
         menu.colorSelect = Color.red;

@@ -38,7 +38,7 @@ public class MenuTests : Session
     }
 
     [Fact]
-    public void M2_SavedCreaturesAreBuiltAndWander()
+    public void M2_SavedCreaturesAreBuiltAndWanderInView()
     {
         SaveCreature(0, null, "", new Progress.ImprovementInfo("Normal", 1, -1, 0, 20, true, 10, false),
             new Progress.ImprovementInfo("Hand", 1, 0.5f, 0, 0, true, 10, true), new Progress.ImprovementInfo("Claw", 1, 0.5f, 0, 0, true, 10, false));
@@ -63,6 +63,9 @@ public class MenuTests : Session
         var start = meat.GetPosition();
         User.Wait(1);
         Assert.NotEqual(start, meat.GetPosition());
+        User.Wait(60);
+        foreach (var viewport in new[] { meat, plant }.Select(e => Camera.main.WorldToViewportPoint(e.GetPosition())))
+            Assert.True(viewport.x is > 0 and < 1 && viewport.y is > 0 and < 1, "out of view at " + viewport);
         NoErrors();
     }
 
