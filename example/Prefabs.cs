@@ -211,8 +211,7 @@ public static class Prefabs
         {
             Make("Claw", "Claw"), Make("Shooting", "Spike"), Make("Eye", "Eye"), Make("Fly Eye", "Eye"),
             Make("Snake Eye", "Eye"), Make("Spider Eye", "Eye"), Make("Cobweb", "Cobweb", ("spin", 0.5f)),
-            Make("Wing", "Wing", ("fold", 1), ("fly", 1)), Make("Sonar", "Untagged"), Make("Antidote", "Untagged"),
-            Make("Camouflage", "Untagged")
+            Make("Wing", "Wing", ("fold", 1), ("fly", 1)), Make("Sonar", "Untagged")
         };
         parts = legs.Concat(hands).Concat(bodyParts).ToDictionary(p => p.name);
     }
