@@ -163,7 +163,7 @@ public class EditorTests : Session
 
         Move(2.6f, 0.8f, -5, 0.8f);
         Assert.Equal(new[] { "Normal", "Normal" }, Names());
-        Assert.Equal(1, Progress.points);
+        Assert.Equal(4, Progress.points);
         Assert.Equal("20", Editor.pointsAmountText.text);
         NoErrors();
     }
@@ -267,7 +267,7 @@ public class EditorTests : Session
         Assert.Equal("Passive abilities limit reached", Editor.communique.text);
 
         Assert.Equal(new[] { "Normal", "Normal" }, Names());
-        Assert.Equal(1, Progress.points);
+        Assert.Equal(4, Progress.points);
         Assert.Equal(4, Progress.abilities.Length);
         Assert.Equal("Swimming", Progress.passiveAbility.name);
         NoErrors();
@@ -321,11 +321,11 @@ public class EditorTests : Session
         Place("Running", 4.5f, 2.5f);
         Assert.Equal(10, Parts.childCount);
         Assert.Equal(2, Progress.abilities.Length);
-        Assert.Equal(1, Progress.points);
+        Assert.Equal(4, Progress.points);
 
         Move(3.3f, 2.5f, -5, 2.5f);
         Move(3.5f, -1, -5, -1);
-        Assert.Equal(1, Progress.points);
+        Assert.Equal(4, Progress.points);
         Move(3.6f, 1.5f, -5, 1.5f);
         Assert.Equal(new[] { "Running", "Running", "Hand", "Hand" }, Names());
         Assert.Equal(8, Progress.points);
