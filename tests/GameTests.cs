@@ -94,10 +94,16 @@ public class GameTests : Session
         Assert.Empty(Object.FindObjectsOfType<Keyboard>());
 
         Info.controlType = 1;
+        SaveCreature(abilities: Running);
         Load(SceneName.Game);
         player = Scenes.player;
-        Input.touches = new[] { new Touch { position = new Vector2(960, 1000), phase = TouchPhase.Stationary } };
-        Input.mousePosition = new Vector2(960, 1000);
+        // a finger on the ability button (canvas 750, -350) doesn't steer
+        Input.touches = new[] { new Touch { position = new Vector2(1710, 190), phase = TouchPhase.Stationary } };
+        Input.mousePosition = new Vector2(1710, 190);
+        User.Wait(0.5f);
+        Assert.Equal(new Vector2(16, 16), (Vector2)player.GetPosition());
+        Input.touches = new[] { new Touch { position = new Vector2(960, 950), phase = TouchPhase.Stationary } };
+        Input.mousePosition = new Vector2(960, 950);
         User.Wait(0.5f);
         Assert.True(player.legsAnimation.All(l => l.IsPlaying("walk")));
         Input.touches = new Touch[0];

@@ -1,5 +1,6 @@
 // Stand-in for the Unity engine, written for this project: the UI types (plain, holding values)
-// and the event system, whose raycast finds no UI.
+// and the event system, whose raycast finds the active graphics under the pointer from their
+// RectTransforms on the root canvas, which spans the screen.
 using System.Collections.Generic;
 
 namespace UnityEngine.EventSystems
@@ -12,7 +13,21 @@ namespace UnityEngine.EventSystems
 
         private void OnEnable() => current = this;
 
-        public void RaycastAll(PointerEventData eventDataPointer, List<RaycastResult> raycastResults) => raycastResults.Clear();
+        public void RaycastAll(PointerEventData eventDataPointer, List<RaycastResult> raycastResults)
+        {
+            raycastResults.Clear();
+            foreach (var graphic in FindObjectsOfType<UI.Graphic>())
+                if (graphic.enabled && graphic.transform is RectTransform rect && rect.root is RectTransform canvas && Under(rect, canvas, eventDataPointer.position))
+                    raycastResults.Add(new RaycastResult { gameObject = graphic.gameObject });
+        }
+
+        /// <summary>Whether the screen point, put on the canvas centred on zero, lies in the rect.</summary>
+        private static bool Under(RectTransform rect, RectTransform canvas, Vector2 screen)
+        {
+            var onCanvas = new Vector3((screen.x / Screen.width - 0.5f) * canvas.sizeDelta.x, (screen.y / Screen.height - 0.5f) * canvas.sizeDelta.y);
+            var local = rect.InverseTransformPoint(canvas.TransformPoint(onCanvas));
+            return Mathf.Abs(local.x) <= rect.sizeDelta.x / 2 && Mathf.Abs(local.y) <= rect.sizeDelta.y / 2;
+        }
     }
 
     public abstract class AbstractEventData { }
