@@ -25,9 +25,10 @@ public class Controller : MonoBehaviour
 
     public void SetDNA(float value)
     {
-        // DNA accumulates, and Win runs on every call once the total reaches 1.
+        // DNA accumulates, and Win runs once, on the call that brings the total to 1.
+        float before = DNA;
         DNA += value;
-        if (DNA >= 1)
+        if (before < 1 && DNA >= 1)
             Win();
     }
 

@@ -228,7 +228,8 @@ public class GameTests : Session
         int shown = InterstitialAd.shown;
         var player = Play();
         Scenes.controller.DNA = 0.98f;
-        MeatAt(player.body.transform.GetChild(0).position);
+        // three pieces eaten in the winning frame win once
+        for (int i = 0; i < 3; i++) MeatAt(player.body.transform.GetChild(0).position);
         PlayerLoop.Step();
         PlayerLoop.Step();
         Assert.Equal("Stage Completed", Message());
