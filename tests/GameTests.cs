@@ -98,9 +98,7 @@ public class GameTests : Session
         Load(SceneName.Game);
         player = Scenes.player;
         // a finger on the ability button (canvas 750, -350) doesn't steer
-        Input.touches = new[] { new Touch { position = new Vector2(1710, 190), phase = TouchPhase.Stationary } };
-        Input.mousePosition = new Vector2(1710, 190);
-        User.Wait(0.5f);
+        User.Touch(new Vector2(1710, 190), new Vector2(1710, 190), 0.5f);
         Assert.Equal(new Vector2(16, 16), (Vector2)player.GetPosition());
         Input.touches = new[] { new Touch { position = new Vector2(960, 950), phase = TouchPhase.Stationary } };
         Input.mousePosition = new Vector2(960, 950);
