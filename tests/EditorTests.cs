@@ -160,6 +160,10 @@ public class EditorTests : Session
         Near(new Vector3(3.3f, -2), Parts.GetChild(0).position);
         Near(new Vector3(5.7f, -2), Parts.GetChild(1).position);
         Assert.Equal(0, Progress.points);
+        // the claw, paid for before, is moved with fewer points than it costs
+        Move(3.5f, 1.2f, 3.5f, 1.2f);
+        Assert.Equal(6, Parts.childCount);
+        Assert.Equal(0, Progress.points);
 
         Move(2.6f, 0.8f, -5, 0.8f);
         Assert.Equal(new[] { "Normal", "Normal" }, Names());

@@ -500,7 +500,7 @@ namespace Script.CreatureEditor
             {
                 return false;
             }
-            if (!IsImprovementBuyable())
+            if (!created && !IsImprovementBuyable())
             {
                 Communique("Not enough points");
                 return false;
