@@ -254,7 +254,7 @@ public class SonarController : MonoBehaviour
         }
 
         //Resize
-        for (int i = eater.amountOfActivated; i < amountOfIcons; i++)
+        for (int i = eater.amountOfActivated - (eater.icons.Count - amountOfIcons); i < amountOfIcons; i++)
         {
             eater.icons[i].SetActive(true);
             eater.amountOfActivated++;
@@ -307,7 +307,7 @@ public class SonarController : MonoBehaviour
         }
 
         //Resize
-        for (int i = amountOfActivated; i < amountOfIcons; i++)
+        for (int i = amountOfActivated - (icons.Count - amountOfIcons); i < amountOfIcons; i++)
         {
             icons[i].SetActive(true);
             amountOfActivated++;

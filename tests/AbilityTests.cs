@@ -343,6 +343,33 @@ public class AbilityTests : Session
     }
 
     [Fact]
+    public void SonarIcons_HiddenOnesAreShownAgainWhenMoreComeBack()
+    {
+        static int Shown() => Object.FindObjectsOfType<SonarController>().Single().transform.Cast<Transform>().Count(t => t.gameObject.activeSelf);
+        var p = Play(null, "", ("Sonar", 4));
+        Spawn(Prefabs.meatEnemies[0], new Vector3(24, 16), 0);
+        p.ActiveAbility(0);
+        PlayerLoop.Step();
+        p.creatureController.DestroyObject(CreatureController.meatEaters.Single());
+        PlayerLoop.Step();
+        Spawn(Prefabs.meatEnemies[0], new Vector3(24, 16), 0);
+        Spawn(Prefabs.meatEnemies[0], new Vector3(8, 16), 0);
+        PlayerLoop.Step();
+        Assert.Equal(2, Shown());
+
+        // a plant eater's sonar shows the plants around it: 4, none, then 5
+        SaveCreature(1, new[] { new Progress.Ability("Sonar", 4) });
+        p = Stage();
+        p.ActiveAbility(0);
+        foreach (var (at, plants) in new[] { (new Vector3(28, 4), 4), (new Vector3(0, 32), 0), (new Vector3(20, 4), 5) })
+        {
+            p.SetPosition(at);
+            User.Wait(0.2f);
+            Assert.Equal(plants, Shown());
+        }
+    }
+
+    [Fact]
     public void Camouflage_LevelSetsSpeedAndCost_AndHidesThePlayer()
     {
         var p = Play(null, "", ("Camouflage", 3));
