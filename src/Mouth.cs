@@ -17,7 +17,7 @@ public class Mouth : MonoBehaviour
     {
         // The pause check comes after IsEatable, so IsEatable still runs while the mouth is
         // paused.
-        if (!food.IsEatable(creature) || @break) return;
+        if (food == null || !food.IsEatable(creature) || @break) return;
         creature.Eat(food.Eat(), food.GetSize());
         creature.OverwriteAnimation(creature.headAnimation);
         creature.OverwriteAnimation(creature.mouthAnimation);

@@ -20,6 +20,7 @@ public class Sensor : MonoBehaviour
     void React(Collider2D collision)
     {
         var food = collision.GetComponent<IFood>();
+        if (food == null) return;
 
         // Danger is checked before food, so something both dangerous and eatable always makes the
         // enemy run away.
