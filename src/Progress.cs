@@ -402,6 +402,8 @@ public static class Progress
         {
             SetImprovement(improvements1class[i], improvements1class[i + 1], i + k, hands);
         }
+        // Parts whose main copy is off were not saved, so their slots are left out.
+        improvementInfos = improvementInfos.Where(o => o != null).ToArray();
 
         SaveImprovements();
         return true;

@@ -371,6 +371,12 @@ public class EditorTests : Session
         Assert.Equal(new[] { 1.2f, 1.2f, 1, 1, 0.5f, 0 }, infos.Select(i => (float)System.Math.Round(i.posX, 3)));
         Assert.Equal(new[] { false, false, true, false, false, false }, infos.Select(i => i.hand));
         Assert.Equal(new[] { true, true, true, true, true, false }, infos.Select(i => i.copy));
+
+        // a part whose main copy is off is left out
+        Parts.Cast<Transform>().First(t => t.name == "Eye").gameObject.SetActive(false);
+        Assert.True(Progress.SetImprovements(Parts));
+        Progress.LoadImprovements();
+        Assert.Equal(new[] { "Running", "Normal", "Hand", "Claw", "Tail" }, Progress.improvementInfos.Select(i => i.name));
         NoErrors();
     }
 
