@@ -440,7 +440,7 @@ public static class Progress
 
     public static void NextMission(int diffrence)
     {
-        SetPoints(1);
+        SetPoints(diffrence);
         mission++;
         SaveMission();
 
