@@ -41,10 +41,12 @@ public class Plug : MonoBehaviour
     {
         // analogie s interstitialem
         if (Application.internetReachability == NetworkReachability.NotReachable) return;
-        // RewardBasedVideoAd is a single shared instance, so the handlers are added to the same
-        // object on every call.
+        // RewardBasedVideoAd is a single shared instance, so the handlers are taken off before
+        // they are added, and each is added once.
         var reward = RewardBasedVideoAd.Instance;
+        reward.OnAdOpening -= HandleOnAdOpened;
         reward.OnAdOpening += HandleOnAdOpened;
+        reward.OnAdClosed -= HandleOnAdClosed;
         reward.OnAdClosed += HandleOnAdClosed;
         var request = new AdRequest.Builder()
             .Build();
