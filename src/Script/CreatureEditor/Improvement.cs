@@ -150,8 +150,9 @@ namespace Script.CreatureEditor
                     Vector3 update = WskazanyPunkt();
                     if (editor.improvementInfo.oneAxis)
                     {
-                        // Points left of centre are mirrored right, so the main copy always stays
-                        // on the right side. For example, with posX = 0 and x = -3, x becomes 3.
+                        // Points right of centre are mirrored left, the side that WskazaneMiejsce's
+                        // ray from x = 0 meets, so the main copy always stays there. For example,
+                        // with posX = 4.5 and x = 6, x becomes 3.
                         float delta = posX - update.x;
                         if(delta < 0)
                             update.x += delta * 2;
