@@ -642,7 +642,7 @@ public class Creature : MonoBehaviour
         swim = true;
         // Also becomes the default layer, so RestoreDefaultLayer and EnableRigidbody keep the
         // swimming layer.
-        this.defaultLayer = this.body.layer = 14;
+        this.defaultLayer = this.body.layer = Layer.GameObject.duck;
         // Swim speed factor: level 0 gives 0.7, level 1 gives 1.0.
         StartCoroutine(Swimming(0.7f + level * 0.3f));
     }
@@ -653,7 +653,7 @@ public class Creature : MonoBehaviour
     /// <returns></returns>
     private bool IsSwimming()
     {
-        return Physics2D.OverlapCircle(GetPosition(), 0.4f, 16);
+        return Physics2D.OverlapCircle(GetPosition(), 0.4f, Layer.water);
     }
 
     /// <summary>

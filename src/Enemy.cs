@@ -34,7 +34,7 @@ public class Enemy : Creature
     /// <summary>
     /// Layer mask for the obstacle raycast; EnableSwimming replaces it with a different mask.
     /// </summary>
-    int layer = 32784 + 1;
+    int layer = Layer.terrain;
 
     public static GameObject healthBarObject;
 
@@ -235,7 +235,7 @@ public class Enemy : Creature
     public override void EnableSwimming(int level)
     {
         base.EnableSwimming(level);
-        layer = 32768 + 1;
+        layer = Layer.ground;
     }
 
     public override bool IsEnemy() => true;

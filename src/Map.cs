@@ -102,7 +102,7 @@ public class Map : MonoBehaviour
             {
                 // Cells hit by a collider on the masked layers become blocked; existing values are
                 // otherwise kept.
-                Collider2D collider = Physics2D.OverlapPoint(new Vector2(x, y)*2, 32785);
+                Collider2D collider = Physics2D.OverlapPoint(new Vector2(x, y)*2, Layer.terrain);
                 if (collider)
                 {
                     grid[x, y] = 2;

@@ -284,7 +284,7 @@ public class SonarController : MonoBehaviour
         {
             // Plant colliders are triggers, so trigger hits are turned on only for this query.
             Physics2D.queriesHitTriggers = true;
-            colliders = Physics2D.OverlapCircleAll(sonar.creature.GetPosition(), CreatureController.distance, 256).ToList();
+            colliders = Physics2D.OverlapCircleAll(sonar.creature.GetPosition(), CreatureController.distance, Layer.plant).ToList();
             Physics2D.queriesHitTriggers = false;
             waiting = 4;
         }

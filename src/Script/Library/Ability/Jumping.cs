@@ -31,7 +31,7 @@ namespace Script.Library.Ability
             requiredSurplus = 0;
 
             // The bit mask selects physics layer 10 for meat eaters and layer 8 for the others.
-            layer = creature.meatEater ? 1024 : 256;
+            layer = creature.meatEater ? Layer.meat : Layer.plant;
         }
 
         public override void Begin()
@@ -39,7 +39,7 @@ namespace Script.Library.Ability
             base.Begin();
             direction = creature.GetNormalizedDirection();
             creature.speedController = speedBoost;
-            creature.body.layer = 14;
+            creature.body.layer = Layer.GameObject.duck;
             creature.DisableRigidbody();
             time = 0;
             prepareToEnd = false;
