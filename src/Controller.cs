@@ -49,7 +49,7 @@ public class Controller : MonoBehaviour
     public void Win()
     {
         // Missions are indexed from 0 to 39; mission 39 is the last and does not advance.
-        if (Progress.mission + 1 < 40)
+        if (Progress.mission + 1 < Engine.amountOfLevels)
         {
             Progress.NextMission(1);
             GameOver("Stage Completed");

@@ -62,7 +62,7 @@ public class Creature : MonoBehaviour
     protected bool swimming;
     //Other
     private float posZ;
-    private float animateHeight = -0.8f;
+    private float animateHeight = Engine.beginningHeight;
     protected Transform healthBarParent;
     public static GameObject poisonEffect;
     [HideInInspector]
@@ -79,7 +79,7 @@ public class Creature : MonoBehaviour
         // startSize before maxHealth reads GetSize.
         SetSize(0);
         //Settings of creature (center of size, default layer, list of all colliders)
-        maxHealth = 100 + 50 * GetSize();
+        maxHealth = 100 + Engine.healthPerSize * GetSize();
         health = maxHealth;
         defaultLayer = body.layer;
         List<Collider2D> colliders = new List<Collider2D>();
@@ -287,7 +287,7 @@ public class Creature : MonoBehaviour
         float diffrence = height - animateHeight;
         // The body moves at 4 units per second, so going from -0.8 to 0.3 takes 1.1 / 4 = 0.275 s.
         // When the height is unchanged the duration is zero and the loop is skipped.
-        float duration = (diffrence).Abs()/4;
+        float duration = diffrence.Abs() / Engine.liftSpeed;
         float stage = duration;
         while (stage > 0)
         {
@@ -390,10 +390,10 @@ public class Creature : MonoBehaviour
         // Compared after healing to see whether eating changed the integer size, so aggressors can
         // be told.
         int size_before = pertitentSize;
-        SetHealth(5f * size);
+        SetHealth(Engine.healthPerUnit * size);
         if(food.poison)
         {
-            Poison(6);
+            Poison(Engine.durationOfFoodPoisoning);
         }
         if (size_before != pertitentSize)
         {
@@ -440,7 +440,7 @@ public class Creature : MonoBehaviour
         health += value;
         // Damage or healing also shrinks or grows the body by one hundredth of the value. For
         // example, -10 health gives -0.1 size.
-        SetSize(value * 0.01f);
+        SetSize(value * Engine.sizePerUnit);
         if (health <= 0)
         {
             // Only enemies leave meat when they die.
@@ -608,7 +608,7 @@ public class Creature : MonoBehaviour
         while (diffrence > 0)
         {
             yield return wait;
-            diffrence = 100 - stamina;
+            diffrence = Engine.maxStamina - stamina;
             // Regains at most 5 stamina per second, and less when close to 100. It stops once
             // stamina reaches 100.
             if (diffrence > 5)
@@ -624,7 +624,7 @@ public class Creature : MonoBehaviour
     public virtual void SetStamina(float value)
     {
         stamina += value;
-        if (staminaCharging == false && stamina < 100)
+        if (staminaCharging == false && stamina < Engine.maxStamina)
             StartCoroutine(ChargeStamina());
     }
 
@@ -667,7 +667,7 @@ public class Creature : MonoBehaviour
             yield return Engine.swimmingTester;
             // Entering water is not checked while a lift away from ground height is in progress or
             // finished; leaving water is always checked.
-            if (animateHeight != -0.8f && !swimming)
+            if (animateHeight != Engine.beginningHeight && !swimming)
                 continue;
             if (swimming != IsSwimming())
             {
@@ -681,7 +681,7 @@ public class Creature : MonoBehaviour
                 }
                 else
                 {
-                    LiftBody(-0.8f);
+                    LiftBody(Engine.beginningHeight);
                     StartLegsAnimation();
                     speedController = 1;
                     UnlockAbilities();

@@ -47,7 +47,7 @@ public static class CreatureLoader
         spikes = new List<Hand>();
 
 
-        var skeleton = creature.head.parent.GetChildren(9);
+        var skeleton = creature.head.parent.GetChildren(Engine.bonesInSkieleton);
         Progress.ApplyBodyShape(skeleton);
 
         var body = creature.body.transform.GetChild(0);

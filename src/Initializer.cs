@@ -25,11 +25,11 @@ public class Initializer : MonoBehaviour
         player.Begin();
         ui.Begin();
         // Each land covers 8 missions, so the 5 entries cover missions 0 to 39.
-        MapCreator.landId = new[] { 2, 4, 0, 3, 1 }[Progress.mission / 8];
+        MapCreator.landId = new[] { 2, 4, 0, 3, 1 }[Progress.mission / Engine.mapPerLand];
         // textMaps is indexed by mission and needs one map for each of the 40 stages.
         mapCreator.Beginning(textMaps[Progress.mission].text);
 
-        Info.enemyAbilityLevel = Progress.mission / 8;
+        Info.enemyAbilityLevel = Progress.mission / Engine.mapPerLand;
         // A window of 4 meat enemies shifts by one every 2 missions; their start sizes are -1, 0,
         // 1 and 2.
         player.creatureController.meatEnemies = meatEnemies.SubArray(Progress.mission / 2, 4);

@@ -33,7 +33,7 @@ public class MainMenu : MonoBehaviour
 
     private void Start()
     {
-        Application.targetFrameRate = 30;
+        Application.targetFrameRate = Engine.fixedFrameRate;
         windowOld = windowMain;
         Info.emptyTransform = new GameObject("Empty").transform;
         Info.path = Application.persistentDataPath + "/";

@@ -36,7 +36,7 @@ public class Player : Creature {
     public override void Eat(Food food, float size) {
         base.Eat(food, size);
         // 0.025 per unit of size; a size-2 meal passes 0.05.
-        Library.controller.SetDNA(0.025f * size);
+        Library.controller.SetDNA(Engine.dnaPerUnit * size);
         ui.UpdateDnaBar();
     }
     public override void Death() => Library.controller.Defeat();

@@ -100,9 +100,9 @@ public static class Progress
     public static int foodType;
 
     /// <summary>
-    /// One scale per skeleton bone; the length must match Engine.bonesInSkieleton (9).
+    /// One scale per skeleton bone.
     /// </summary>
-    public static float[] bodyShape = new float[9];
+    public static float[] bodyShape = new float[Engine.bonesInSkieleton];
     public static Ability[] abilities = new Ability[0];
     public static ImprovementInfo[] improvementInfos = new ImprovementInfo[0];
     public static Ability passiveAbility = new Ability(string.Empty, 0);

@@ -38,7 +38,7 @@ public class Round : MonoBehaviour
         creature.SetHealth(-data.damage);
         if(data.poison)
         {
-            creature.Poison(4);
+            creature.Poison(Engine.durationOfSpikePoisoning);
         }
         Destroy(gameObject);
     }

@@ -31,7 +31,7 @@ public class UI : MonoBehaviour {
     public void UpdateDnaBar() => UpdateBar(dnaBar, Library.controller.DNA, 1);
     public void UpdateHealthBar() => UpdateBar(healthBar, player.health, player.maxHealth);
 
-    public void UpdateStaminaBar() => UpdateBar(staminaBar, player.stamina, 100);
+    public void UpdateStaminaBar() => UpdateBar(staminaBar, player.stamina, Engine.maxStamina);
     [Serializable]
     public class Bar {
         public RectTransform rectTransform;

@@ -93,8 +93,8 @@ namespace Script.CreatureEditor
             improvementsInfo = EditorImprovement.Get();
 
             var head = body.GetChild(0);
-            // GetChildren(9) is shown only by name here. The nine children go to ApplyBodyShape.
-            var childs = head.GetChildren(9); //Pobranie ostatnich dziewięciu dzieci cała czyli wszystkich części ciała
+            // The nine children go to ApplyBodyShape.
+            var childs = head.GetChildren(Engine.bonesInSkieleton); //Pobranie ostatnich dziewięciu dzieci cała czyli wszystkich części ciała
 
             scale = body.localScale.x; //Pobranie skali
 
@@ -179,7 +179,7 @@ namespace Script.CreatureEditor
             if(!improvementInfo.passive) //Jeżeli to jest pozycja aktywna
             {
                 // Four active slots. The icon index is the count before adding.
-                if (Progress.abilities.Length >= 4)
+                if (Progress.abilities.Length >= Engine.amountOfAbilities)
                 {
                     Communique("Active abilities limit reached");
                     return false;

@@ -155,12 +155,12 @@ namespace Script.Library.Ability
         }
 
         /// <summary>
-        /// The cost is divided by 30, which suggests it is meant per second at 30 calls per second;
-        /// SetMovementCost(15) gives 0.5 per call.
+        /// The cost is given per second and paid on each of the Engine.fixedFrameRate calls a
+        /// second; SetMovementCost(15) gives 0.5 per call.
         /// </summary>
         protected void SetMovementCost(float value)
         {
-            cf = value / 30f;
+            cf = value / Engine.fixedFrameRate;
         }
     }
 }

@@ -16,7 +16,7 @@ namespace Script.Library.Ability
 
             startCost = 30 - GetAmount(0) * 10;
             // Level 3 or more gives 30 * 0.7 = 21 steps; lower levels give 42.
-            diggingTime = (int)(30 * (1.4f - GetAmount(2) * 0.7f));
+            diggingTime = (int)(Engine.fixedFrameRate * (1.4f - GetAmount(2) * 0.7f));
             requiredSurplus = 0;
         }
 

@@ -87,7 +87,7 @@ namespace Script.Library.Ability
                     // Reaching the food lands the creature early and ends the jump.
                     if (vector.magnitude < (creature.GetHalfOfBodySize() + height))
                     {
-                        creature.LiftBody(-0.8f);
+                        creature.LiftBody(Engine.beginningHeight);
                         creature.EndAbility(this);
                     }
                     creature.currentDirection = vector.normalized;
@@ -137,7 +137,7 @@ namespace Script.Library.Ability
         public override void PrepareToEnd()
         {
             prepareToEnd = true;
-            creature.LiftBody(-0.8f, this);
+            creature.LiftBody(Engine.beginningHeight, this);
         }
     }
 }

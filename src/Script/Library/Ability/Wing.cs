@@ -57,7 +57,7 @@ namespace Script.Library.Ability
             {
                 fellDown = true;
                 cf = 0;
-                creature.LiftBody(-0.8f, this);
+                creature.LiftBody(Engine.beginningHeight, this);
                 return;
             }
             base.End();
