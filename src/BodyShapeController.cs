@@ -37,7 +37,7 @@ public class BodyShapeController : MonoBehaviour, MySlider.ISliderController
         Progress.SetBodyShape(skeleton);
         // The food type is stored as 1 for "Plant" and 0 for anything else, including no
         // selection.
-        Progress.SetFoodType(((nameOfFoodType == "Plant")).ToInt());
+        Progress.SetFoodType((nameOfFoodType == "Plant").ToInt());
         Scene.Load(SceneName.CreatureEditor);
     }
 

@@ -283,7 +283,6 @@ public class Creature : MonoBehaviour
         // Each lift gets a new id; an older coroutine sees a newer id after its yield and stops,
         // so only the latest lift moves the body.
         uint id = ++animateHeightId;
-        Transform transform = this.root;
         float diffrence = height - animateHeight;
         // The body moves at 4 units per second, so going from -0.8 to 0.3 takes 1.1 / 4 = 0.275 s.
         // When the height is unchanged the duration is zero and the loop is skipped.
@@ -295,13 +294,13 @@ public class Creature : MonoBehaviour
             // The height goes from the old value to the target as stage falls from duration to
             // zero.
             animateHeight = height - diffrence * (stage / duration);
-            GetLiftingEffect(transform);
+            GetLiftingEffect(root);
             yield return Info.wait;
             if (id != animateHeightId)
                 yield break;
         }
         animateHeight = height;
-        GetLiftingEffect(transform);
+        GetLiftingEffect(root);
         // The tied ability ends only when the lift finishes; a lift cut short by a newer one never
         // ends it.
         if (ability != null)
@@ -584,9 +583,9 @@ public class Creature : MonoBehaviour
         // The fraction stays within 0 to 1, so the integer size only ever goes from startSize to
         // startSize + 1.
         size = Mathf.Clamp01(size + value);
-        pertitentSize = startSize + (int)(size);
+        pertitentSize = startSize + (int)size;
 
-        float factor = (size + startSize);
+        float factor = size + startSize;
         // Negative factors are halved a second time. For example, size 0.5 with startSize 1 gives
         // factor 0.75, which means scale 1.75 and posZ of about -0.545.
         factor = 0.5f*(factor < 0 ? factor * 0.5f : factor);
@@ -746,7 +745,6 @@ public class Creature : MonoBehaviour
     /// <param name="position">Position to update</param>
     public void SetPosition(Vector3 position)
     {
-        var transform = this.transform;
         // Uses posZ from the last SetSize rather than the given z.
         var vector = new Vector3(position.x, position.y, posZ);
         model.localPosition = vector;

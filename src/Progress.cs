@@ -126,8 +126,7 @@ public static class Progress
     /// <param name="head"></param>
     public static Transform ApplyFoodType(Transform head)
     {
-        Transform t = GameObject.Instantiate(Info.Body.mouth[foodType], head.GetChild(0)).transform;
-        return t;
+        return GameObject.Instantiate(Info.Body.mouth[foodType], head.GetChild(0)).transform;
     }
 
     /// <summary>
@@ -175,7 +174,7 @@ public static class Progress
             }
             improvement2.localPosition = new Vector3(info.posX, info.posY, info.posZ * zLocalMulitply) / divider;
             // A negative X scale mirrors the twin across the body.
-            improvement2.transform.localScale = new Vector3(-localScale.x, localScale.y, localScale.z);
+            improvement2.localScale = new Vector3(-localScale.x, localScale.y, localScale.z);
 
             if (info.copy == false) improvement2.gameObject.SetActive(false);
         }
@@ -243,9 +242,7 @@ public static class Progress
     /// </summary>
     public static int LoadOtherEditorChanges()
     {
-        int textureId = PlayerPrefs.GetInt(id + "t");
-
-        return textureId;
+        return PlayerPrefs.GetInt(id + "t");
     }
     public static void LoadImprovements()
     {

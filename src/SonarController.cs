@@ -89,15 +89,15 @@ public class SonarController : MonoBehaviour
     /// <summary>
     /// Creates icons for all recognized creature
     /// </summary>
-    public void Begin(Script.Library.Ability.Sonar sonar)
+    public void Begin(Sonar sonar)
     {
         this.sonar = sonar;
         // With a 40 pixel icon, x is kept within -940 to 940 and y within -520 to 520.
         int halfSize = (int)(iconPrefab.GetComponent<RectTransform>().sizeDelta.x / 2);
-        SonarController.Limit.maxX = 960 - halfSize;
-        SonarController.Limit.maxY = 540 - halfSize;
-        SonarController.Limit.minX = halfSize - 960;
-        SonarController.Limit.minY = halfSize - 540;
+        Limit.maxX = 960 - halfSize;
+        Limit.maxY = 540 - halfSize;
+        Limit.minX = halfSize - 960;
+        Limit.minY = halfSize - 540;
     }
 
     /// <summary>
@@ -166,9 +166,7 @@ public class SonarController : MonoBehaviour
     {
         SetIconStatus(icon, creature);
 
-        Vector3 position = creature.GetPosition();
-
-        position = SetIconPosition(icon, position);
+        SetIconPosition(icon, creature.GetPosition());
     }
 
     /// <summary>

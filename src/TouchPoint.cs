@@ -13,7 +13,6 @@ public class TouchPoint : MonoBehaviour {
     }
     Player player;
     void Update() {
-        var touchCount = Input.touchCount;
         var direction = Vector2.zero;
 
         if (Input.touchCount > 0 && !UI()) {

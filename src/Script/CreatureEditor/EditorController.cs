@@ -454,7 +454,6 @@ namespace Script.CreatureEditor
         {
             var renderer = transform.GetComponentInChildren<Renderer>();
             string name = transform.name;
-            var improvementInfo = this.improvementInfo;
             // Wrapped in an empty parent that carries the picking collider, and its name is used
             // as the improvement key.
             var newGameObject = new GameObject(name); //Tworzy nowy pusty GameObject z danym imieniem

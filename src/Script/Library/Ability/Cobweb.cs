@@ -15,16 +15,13 @@ namespace Script.Library.Ability
         public Cobweb(Creature creature, int level) : base(creature, level)
         {
             // Level 5 gives cost 40 - 2*8 = 24; level 0 gives 40.
-            float cost = 40 - GetAmount(0, 4) * 8;
-            float duration = (4 + GetAmount(2) * 2);
-            float scale = (1 + GetAmount(1) * 0.5f);
-            startCost = cost;
+            startCost = 40 - GetAmount(0, 4) * 8;
             requiredSurplus = 0;
             data = new Data()
             {
-                duration = duration,
-                scale = Vector3.one * scale,
-                timeOfLife = (30 + GetAmount(3) * 10)
+                duration = 4 + GetAmount(2) * 2,
+                scale = Vector3.one * (1 + GetAmount(1) * 0.5f),
+                timeOfLife = 30 + GetAmount(3) * 10
             };
             animations = Main.GetAllChildrenWithTag<Animation>(creature.model, "Cobweb");
         }

@@ -83,7 +83,7 @@ namespace Script.Library.Ability
             {
                 if (target)
                 {
-                    Vector3 vector = (target.position) - creature.GetPosition();
+                    Vector3 vector = target.position - creature.GetPosition();
                     // Reaching the food lands the creature early and ends the jump.
                     if (vector.magnitude < (creature.GetHalfOfBodySize() + height))
                     {
