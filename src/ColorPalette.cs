@@ -148,14 +148,14 @@ public class ColorPalette : MonoBehaviour
 
     float Zaokraglanie(float liczba, float wartosc)
     {
-        float temp = 0;
+        float steps = 0;
         // Counts whole steps of wartosc in liczba by subtraction, then divides by 17. Input is
         // expected to be within 0 to 1.
         while (liczba >= wartosc)
         {
             liczba -= wartosc;
-            temp += 1;
+            steps += 1;
         }
-        return (temp / 17);
+        return steps / 17;
     }
 }

@@ -478,9 +478,9 @@ public class Creature : MonoBehaviour
     {
         // With resistance 1 the poison runs 6 ticks. A poison of length d starts severity at 6 -
         // d, so 6 ticks of -10 health are counted up from there to 6.
-        int temp = (int)(6 * poisonResistence);
-        int startValue = temp - duration;
-        duration = temp;
+        int fullDuration = (int)(6 * poisonResistence);
+        int startValue = fullDuration - duration;
+        duration = fullDuration;
         WaitForSeconds wait = new WaitForSeconds(1);
         // Marks the creature's carrion as poisonous while the poison lasts, so whatever eats it
         // gets poisoned too.

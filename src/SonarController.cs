@@ -134,8 +134,8 @@ public class SonarController : MonoBehaviour
     /// <returns></returns>
     private Icon CreateIcon()
     {
-        var temp = Main.CanvasChildNew(transform, iconPrefab);
-        return new Icon(temp.gameObject,temp.GetComponent<Image>(), temp);
+        var iconTransform = Main.CanvasChildNew(transform, iconPrefab);
+        return new Icon(iconTransform.gameObject, iconTransform.GetComponent<Image>(), iconTransform);
     }
 
     /// <summary>

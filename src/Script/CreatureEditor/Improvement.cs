@@ -147,19 +147,19 @@ namespace Script.CreatureEditor
                 else
                 {
                     result = Result.Create;
-                    Vector3 update = WskazanyPunkt();
+                    Vector3 point = WskazanyPunkt();
                     if (editor.improvementInfo.oneAxis)
                     {
                         // Points right of centre are mirrored left, the side that WskazaneMiejsce's
                         // ray from x = 0 meets, so the main copy always stays there. For example,
                         // with posX = 4.5 and x = 6, x becomes 3.
-                        float delta = posX - update.x;
+                        float delta = posX - point.x;
                         if(delta < 0)
-                            update.x += delta * 2;
+                            point.x += delta * 2;
                     }
                     if(parents != null)
                     {
-                        Collider2D collider = Physics2D.OverlapPoint(update);
+                        Collider2D collider = Physics2D.OverlapPoint(point);
                         if (collider)
                         {
                             Hand hand;
@@ -182,8 +182,8 @@ namespace Script.CreatureEditor
 
                                 // The mirrored copy of the parent carries the hand for the second
                                 // part.
-                                Transform newCloth = editor.GetCopy(collider.transform);
-                                hand = newCloth.GetComponentInChildren<Hand>();
+                                Transform parentCopy = editor.GetCopy(collider.transform);
+                                hand = parentCopy.GetComponentInChildren<Hand>();
                                 hand.child = choosenBodyPart2;
                                 choosenBodyPart2.position = hand.parent.position;
                                 hand2 = hand;
@@ -214,13 +214,13 @@ namespace Script.CreatureEditor
                             }
                             // An overlap with its own mirror near the centre line hides only one
                             // of the pair.
-                            if (update.x > posX && !oko)
+                            if (point.x > posX && !oko)
                                 ifAnyCollider[0] = true;
                             else
                                 ifAnyCollider[1] = true;
                         }
                         // Above the top of the body the pair is hidden and will be discarded.
-                        if (update.y > editor.bodyBounds.y)
+                        if (point.y > editor.bodyBounds.y)
                         {
                             choosenRenderer.enabled = false;
                             choosenRenderer2.enabled = false;
@@ -240,48 +240,48 @@ namespace Script.CreatureEditor
                         RaycastHit hit;
                         if(!oko)
                         {
-                            hit = WskazaneMiejsce(update);
+                            hit = WskazaneMiejsce(point);
                         }
                         else
                         {
                             // Eyes are placed on the surface facing the camera, not on the side
                             // edge.
-                            hit = WskazaneMiejsceGora(update);
+                            hit = WskazaneMiejsceGora(point);
                         }
-                        Vector3 depsite = new Vector3();
+                        Vector3 destination = new Vector3();
                         if (!hit.transform)
                         {
                             if (!oko)
                             {
-                                if (update.y < 0)
-                                    depsite.y = editor.bodyBounds.x;
+                                if (point.y < 0)
+                                    destination.y = editor.bodyBounds.x;
                                 else
-                                    depsite.y = editor.bodyBounds.y;
+                                    destination.y = editor.bodyBounds.y;
                                 // With no hit, the part snaps to the bottom or top edge on the
                                 // centre line.
-                                depsite.x = posX;
+                                destination.x = posX;
                             }
                             else
                             {
-                                depsite = choosenBodyPart.position;
+                                destination = choosenBodyPart.position;
                             }
                         }
                         else
                         {
-                            depsite = hit.point;
+                            destination = hit.point;
                             hitTarget = true;
                         }
                         if (!oko)
                         {
-                            depsite.z = 0;
+                            destination.z = 0;
                         }
-                        else if (eyeTag && depsite != choosenBodyPart.position)
-                            depsite.z -= 0.2f;
+                        else if (eyeTag && destination != choosenBodyPart.position)
+                            destination.z -= 0.2f;
 
-                        choosenBodyPart.position = depsite;
+                        choosenBodyPart.position = destination;
                         // Mirrors across the body's centre: x' = 2*bodyX - x. For example, with
                         // bodyX = 1 and x = 4, x' = -2.
-                        choosenBodyPart2.position = new Vector3(depsite.x + (depsite.x - editor.body.position.x) * -2, depsite.y, depsite.z);
+                        choosenBodyPart2.position = new Vector3(destination.x + (destination.x - editor.body.position.x) * -2, destination.y, destination.z);
                         if(hand1 && hand1.child)
                         {
                             hand1.child.position = hand1.parent.position;
@@ -290,7 +290,7 @@ namespace Script.CreatureEditor
                         if(editor.improvementInfo.rotationType == RotationType.Auto)
                         {
                             choosenBodyPart.rotation = Quaternion.identity;
-                            if (depsite.y <= editor.bodyBounds.x)
+                            if (destination.y <= editor.bodyBounds.x)
                             {
                                 // At the bottom edge it turns toward a fixed child of the body's
                                 // first child.
@@ -300,15 +300,15 @@ namespace Script.CreatureEditor
                             {
                                 float lowerY = choosenBodyPart.position.y;
                                 Vector2 a = graniceBox + new Vector2(lowerY, lowerY);
-                                hit = WskazaneMiejsce(new Vector2(update.x, a.x));
+                                hit = WskazaneMiejsce(new Vector2(point.x, a.x));
                                 // A ray that hits nothing has distance 0, so the lower edge is
                                 // treated as far away (1000) and tilts the part strongly.
-                                depsite.x = hit.distance == 0 ? 1000 : hit.distance;
-                                hit = WskazaneMiejsce(new Vector2(update.x, a.y));
-                                depsite.y = hit.distance;
+                                destination.x = hit.distance == 0 ? 1000 : hit.distance;
+                                hit = WskazaneMiejsce(new Vector2(point.x, a.y));
+                                destination.y = hit.distance;
                                 // Tilt from the difference between the surface x at the bottom and
                                 // top of the box, divided by the box height.
-                                float rotation = Mathf.Rad2Deg * Mathf.Atan((depsite.y - depsite.x) / (a.y - a.x));
+                                float rotation = Mathf.Rad2Deg * Mathf.Atan((destination.y - destination.x) / (a.y - a.x));
                                 choosenBodyPart.rotation = Quaternion.Euler(0, 0, -rotation);
                             }
                             choosenBodyPart2.rotation = Quaternion.Euler(0, 0, -choosenBodyPart.eulerAngles.z);
@@ -316,7 +316,7 @@ namespace Script.CreatureEditor
                         else if(editor.improvementInfo.rotationType == RotationType.Leg)
                         {
                             Vector2 a = editor.bodyBounds;
-                            float posY = depsite.y - a.x;
+                            float posY = destination.y - a.x;
                             // The angle goes from 50° at the bottom of the body to -60° at the
                             // top. The mirror gets the negated angle.
                             float rotation = Mathf.Lerp(-60, 50, 1 - posY / (a.y - a.x));

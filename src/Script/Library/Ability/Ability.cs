@@ -110,7 +110,7 @@ namespace Script.Library.Ability
 
     public class MovementAbility : Ability
     {
-        protected float cf;
+        protected float costPerFrame;
 
         public MovementAbility(Creature creature, int level) : base(creature, level)
         {
@@ -141,7 +141,7 @@ namespace Script.Library.Ability
 
         public virtual void Movement()
         {
-            if (!CheckStamina(cf))
+            if (!CheckStamina(costPerFrame))
             {
                 creature.EndAbility(this);
             }
@@ -160,7 +160,7 @@ namespace Script.Library.Ability
         /// </summary>
         protected void SetMovementCost(float value)
         {
-            cf = value / Engine.fixedFrameRate;
+            costPerFrame = value / Engine.fixedFrameRate;
         }
     }
 }

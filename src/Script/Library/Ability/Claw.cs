@@ -96,7 +96,7 @@ namespace Script.Library.Ability
                 creature.SetRotation(rotationZ);
             }
 
-            if (!CheckStamina(cf))
+            if (!CheckStamina(costPerFrame))
             {
                 creature.EndAbility(this);
             }

@@ -45,7 +45,7 @@ namespace Script.Library.Ability
             creature.speedController = speedController;
             // When out of stamina the creature stops but stays underground instead of ending the
             // ability.
-            if (!CheckStamina(cf))
+            if (!CheckStamina(costPerFrame))
             {
                 creature.speedController = 0f;
             }

@@ -46,7 +46,7 @@ namespace Script.Library.Ability
             // The direction is the negated up vector of the rotated helper transform.
             creature.currentDirection = -Info.emptyTransform.up;
 
-            if (!CheckStamina(cf))
+            if (!CheckStamina(costPerFrame))
             {
                 creature.EndAbility(this);
             }

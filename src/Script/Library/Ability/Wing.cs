@@ -20,8 +20,8 @@ namespace Script.Library.Ability
             SetMovementCost(25 - GetAmount(0, 1, 3) * 5);
             speed = 1f + GetAmount(4) * 0.25f;
             invisibility = level >= 3;
-            // The cost is saved because the landing phase sets cf to 0.
-            movementCost = cf;
+            // The cost is saved because the landing phase sets costPerFrame to 0.
+            movementCost = costPerFrame;
 
             animations = Main.GetAllChildrenWithTag<Animation>(creature.model, "Wing");
             animations.Play();
@@ -56,14 +56,14 @@ namespace Script.Library.Ability
             if (!fellDown)
             {
                 fellDown = true;
-                cf = 0;
+                costPerFrame = 0;
                 creature.LiftBody(Engine.beginningHeight, this);
                 return;
             }
             base.End();
             creature.EnableRigidbody();
             creature.StartLegsAnimation();
-            cf = movementCost;
+            costPerFrame = movementCost;
             creature.speedController = 1f;
             animations.Play();
             creature.TryDrown();
