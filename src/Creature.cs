@@ -534,7 +534,6 @@ public class Creature : MonoBehaviour
     /// </summary>
     public void DisableRigidbody()
     {
-        // Layer 16 is also the mask that IsSwimming tests against.
         SetRigidbodyState(false, 16);
     }
 

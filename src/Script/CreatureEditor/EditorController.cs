@@ -562,8 +562,8 @@ namespace Script.CreatureEditor
                 return;
             }
             SetPoints(cost);
-            // The level is raised on abilityInfo. Whether this reaches the stored ability depends
-            // on whether Progress.Ability is a class or a struct.
+            // The level is raised on abilityInfo, which is the stored ability itself, as
+            // Progress.Ability is a class.
             if (++abilityInfo.level == improvementInfo.descrition.Length)
             {
                 HideUpgradeWindow();
